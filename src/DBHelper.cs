@@ -10,7 +10,7 @@ namespace ServerTestDAL
     public static class DBHelper
     {
 
-        private static string connStr="server=203.0.113.37,2424;database=ServerTest;uid=sa;pwd=YOUR_PASSWORD;";
+        private static string connStr=Environment.GetEnvironmentVariable("SERVERTEST_CONNSTR") ?? "server=203.0.113.37,2424;database=ServerTest;uid=sa;pwd=YOUR_PASSWORD;";
         private static SqlConnection connection = null;
         public static SqlConnection Connection
         {

@@ -17,7 +17,7 @@ namespace ServerTestDAL
         private static IList<DeviceInfo> GetDeviceInfoBySql(string sql)
         {
             List<DeviceInfo> deviceinfoList = new List<DeviceInfo>();
-            DataTable dt = SqlDBHelper.ExecuteDt(sql);
+            DataTable dt = DBHelper.GetDataSet(sql);
             //将dt中的数据转到集合中并返回
             foreach (DataRow dr in dt.Rows)
             {
@@ -44,7 +44,7 @@ namespace ServerTestDAL
         private static IList<DeviceInfo> GetDeviceInfoBySql(string sql, params SqlParameter[] parameters)
         {
             List<DeviceInfo> deviceinfoList = new List<DeviceInfo>();
-            DataTable dt = SqlDBHelper.ExecuteDt(sql, parameters);
+            DataTable dt = DBHelper.GetDataSet(sql, parameters);
             //将dt中的数据转到集合中并返回
             foreach (DataRow dr in dt.Rows)
             {
@@ -164,7 +164,7 @@ namespace ServerTestDAL
             strSql.Append("delete from DeviceInfo where ID=@ID");
             SqlParameter sqpr = new SqlParameter("@ID", ID);
 
-            int rows = SqlDBHelper.ExecuteSql(strSql.ToString(), sqpr);
+            int rows = DBHelper.ExecuteCommand(strSql.ToString(), sqpr);
             if (rows > 0)
             {
                 return true;
@@ -225,7 +225,7 @@ namespace ServerTestDAL
                 sqpr[7].Value = DBNull.Value;
             }
 
-            return SqlDBHelper.GetScalar(strSql.ToString(), sqpr);
+            return DBHelper.GetScalar(strSql.ToString(), sqpr);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace ServerTestDAL
                 sqpr[7].Value = DBNull.Value;
             }
 
-            int rows = SqlDBHelper.ExecuteSql(strSql.ToString(), sqpr);
+            int rows = DBHelper.ExecuteCommand(strSql.ToString(), sqpr);
             if (rows > 0)
             {
                 return true;

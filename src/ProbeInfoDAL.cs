@@ -21,7 +21,7 @@ namespace ServerTestDAL
         /// <returns>ProbeInfo对象集合</returns>
         private static IList<ServerTestModel.ProbeInfo> GetProbeInfoBySql(string sql){
 			List<ServerTestModel.ProbeInfo> list = new List<ServerTestModel.ProbeInfo>();
-			DataTable dt = SqlDBHelper.ExecuteDt(sql);
+			DataTable dt = DBHelper.GetDataSet(sql);
 			foreach (DataRow dr in dt.Rows)
 			{
 				ServerTestModel.ProbeInfo model = new ServerTestModel.ProbeInfo();
@@ -60,7 +60,7 @@ namespace ServerTestDAL
         /// <returns>ProbeInfo对象集合</returns>
         private static IList<ServerTestModel.ProbeInfo> GetProbeInfoBySql(string sql, params SqlParameter[] parameters){
 			List<ServerTestModel.ProbeInfo> list = new List<ServerTestModel.ProbeInfo>();
-			DataTable dt = SqlDBHelper.ExecuteDt(sql, parameters);
+			DataTable dt = DBHelper.GetDataSet(sql, parameters);
 			foreach (DataRow dr in dt.Rows)
 			{
 				ServerTestModel.ProbeInfo model = new ServerTestModel.ProbeInfo();
@@ -146,10 +146,10 @@ namespace ServerTestDAL
 				strSql.Append("top " + Top);
 			}
 			strSql.Append(" ID,ProbeId,ProbeName,ProbeState,ProbeType,Temp,Calibrate,DeviceID");
-			strSql.Append(" from ProbeInfo where ");
+			strSql.Append(" from ProbeInfo");
 			if (sqlwhere.Trim() != "")
 			{
-				strSql.Append(sqlwhere);
+				strSql.Append(" where " + sqlwhere);
 			}
 			if (filedOrder.Trim() != "")
 			{
@@ -170,7 +170,7 @@ namespace ServerTestDAL
 			StringBuilder strSql=new StringBuilder();
 			strSql.Append("delete from ProbeInfo where ID=@ID");
 			SqlParameter parameter=new SqlParameter("@ID", ID);
-			int i=SqlDBHelper.ExecuteSql(strSql.ToString(), parameter);
+			int i=DBHelper.ExecuteCommand(strSql.ToString(), parameter);
 			if (i>0)
 				return true;
 			return false;
@@ -204,7 +204,7 @@ namespace ServerTestDAL
 			{
 				parameters[5].Value = DBNull.Value;
 			}
-			return SqlDBHelper.GetScalar(strSql.ToString(), parameters);
+			return DBHelper.GetScalar(strSql.ToString(), parameters);
 		}
 		/// <summary>
 		/// 向ProbeInfo表更新一条记录
@@ -234,7 +234,7 @@ namespace ServerTestDAL
 			{
 				parameters[5].Value = DBNull.Value;
 			}
-			int i=SqlDBHelper.ExecuteSql(strSql.ToString(), parameters);
+			int i=DBHelper.ExecuteCommand(strSql.ToString(), parameters);
 			if (i>0)
 				return true;
 			return false;

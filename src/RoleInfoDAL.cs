@@ -23,7 +23,7 @@ namespace ServerTestDAL
         private static IList<RoleInfo> GetRoleInfoBySql(string sql, params SqlParameter[] parameters)
         {
             List<RoleInfo> roleInfoList = new List<RoleInfo>();
-            DataTable dt = SqlDBHelper.ExecuteDt(sql, parameters);
+            DataTable dt = DBHelper.GetDataSet(sql, parameters);
             foreach (DataRow dr in dt.Rows)
             {
                 RoleInfo roleInfo = new RoleInfo();
@@ -51,7 +51,7 @@ namespace ServerTestDAL
         private static IList<RoleInfo> GetRoleInfoBySql(string sql)
         {
             List<RoleInfo> roleInfoList = new List<RoleInfo>();
-            DataTable dt = SqlDBHelper.ExecuteDt(sql);
+            DataTable dt = DBHelper.GetDataSet(sql);
             foreach (DataRow dr in dt.Rows)
             {
                 RoleInfo roleInfo = new RoleInfo();

@@ -21,7 +21,7 @@ namespace ServerTestDAL
         /// <returns>UserDevice对象集合</returns>
         private static IList<ServerTestModel.UserDevice> GetUserDeviceBySql(string sql){
 			List<ServerTestModel.UserDevice> list = new List<ServerTestModel.UserDevice>();
-			DataTable dt = SqlDBHelper.ExecuteDt(sql);
+			DataTable dt = DBHelper.GetDataSet(sql);
 			foreach (DataRow dr in dt.Rows)
 			{
 				ServerTestModel.UserDevice model = new ServerTestModel.UserDevice();
@@ -50,7 +50,7 @@ namespace ServerTestDAL
         /// <returns>UserDevice对象集合</returns>
         private static IList<ServerTestModel.UserDevice> GetUserDeviceBySql(string sql, params SqlParameter[] parameters){
 			List<ServerTestModel.UserDevice> list = new List<ServerTestModel.UserDevice>();
-			DataTable dt = SqlDBHelper.ExecuteDt(sql, parameters);
+			DataTable dt = DBHelper.GetDataSet(sql, parameters);
 			foreach (DataRow dr in dt.Rows)
 			{
 				ServerTestModel.UserDevice model = new ServerTestModel.UserDevice();
@@ -149,7 +149,7 @@ namespace ServerTestDAL
 			StringBuilder strSql=new StringBuilder();
 			strSql.Append("delete from UserDevice where ID=@ID");
 			SqlParameter parameter=new SqlParameter("@ID",ID);
-			int i=SqlDBHelper.ExecuteSql(strSql.ToString(),parameter);
+			int i=DBHelper.ExecuteCommand(strSql.ToString(),parameter);
 			if (i>0)
 				return true;
 			return false;
@@ -175,7 +175,7 @@ namespace ServerTestDAL
 			{
 				parameters[2].Value = DBNull.Value;
 			}
-		    int ID= SqlDBHelper.GetScalar(strSql.ToString(),parameters);
+		    int ID= DBHelper.GetScalar(strSql.ToString(),parameters);
 			return ID;
 		}
 		/// <summary>
@@ -197,7 +197,7 @@ namespace ServerTestDAL
 			if (userdevice.SpreadField == null){
 				parameters[2].Value = DBNull.Value;
 			}
-			int i=SqlDBHelper.ExecuteSql(strSql.ToString(),parameters);
+			int i=DBHelper.ExecuteCommand(strSql.ToString(),parameters);
 			if (i>0)
 				return true;
 			return false;

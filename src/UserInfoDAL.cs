@@ -25,7 +25,7 @@ namespace ServerTestDAL
             List<UserInfo> users = new List<UserInfo>();
 
             //创建一个DataTable,用于存储返回的数据
-            DataTable dataTable = SqlDBHelper.ExecuteDt(sql);
+            DataTable dataTable = DBHelper.GetDataSet(sql);
 
             //使用DataTable来遍历返回的数据
             foreach (DataRow dataRow in dataTable.Rows)
@@ -68,7 +68,7 @@ namespace ServerTestDAL
             List<UserInfo> users = new List<UserInfo>();
 
             //创建一个DataTable,用于存储返回的数据
-            DataTable dataTable = SqlDBHelper.ExecuteDt(sql, paramerters);
+            DataTable dataTable = DBHelper.GetDataSet(sql, paramerters);
 
             //使用DataTable来遍历返回的数据
             foreach (DataRow dataRow in dataTable.Rows)
@@ -273,7 +273,7 @@ namespace ServerTestDAL
             {
                 paramerters[10].Value = DBNull.Value;
             }
-            int result = SqlDBHelper.ExecuteSql(strSql.ToString(),paramerters);
+            int result = DBHelper.ExecuteCommand(strSql.ToString(),paramerters);
             if (result > 0)
             {
                 return true;
@@ -321,7 +321,7 @@ namespace ServerTestDAL
                 parameters[9].Value = DBNull.Value;
             }
 
-            int result=SqlDBHelper.ExecuteSql(strSQL.ToString(), parameters);
+            int result=DBHelper.GetScalar(strSQL.ToString(), parameters);
 
             return result;
         }
