@@ -68,11 +68,11 @@ namespace ServerTestDAL.Tests
             Assert.False(UserInfoDAL.DeleteUserByID(-1));
             Assert.False(UserDeviceDAL.DeleteUserDevice(-1));
 
-            DeviceInfo device = new DeviceInfo { ID = -1, VersionInfo = "v" };
+            DeviceInfo device = new DeviceInfo { ID = -1, MAC = "", IP = "", DeviceID = "", DevicePwd = "", DeviceType = "", VersionInfo = "" };
             RoleInfo role = new RoleInfo { RoleId = -1, RoleName = "", RoleDesc = "" };
             SysFun node = new SysFun { NodeId = -1, DisplayName = "", NodeURL = "" };
             UserInfo user = new UserInfo { UserID = -1, LoginID = "", LoginPwd = "", UserName = "", CompanyName = "", Email = "", UserRole = role };
-            Assert.False(DeviceInfoDAL.UpdateDeviceInfo(new DeviceInfo { ID = -1, MAC = "", IP = "", DeviceID = "", DevicePwd = "", DeviceType = "", VersionInfo = "" }));
+            Assert.False(DeviceInfoDAL.UpdateDeviceInfo(device));
             Assert.False(ProbeInfoDAL.UpdateProbeInfo(new ProbeInfo { ID = -1, ProbeId = "", ProbeName = "", ProbeType = "", Device = device }));
             Assert.False(RoleInfoDAL.UpdateRole(role));
             Assert.False(SysFunDAL.UpdateSysFun(node));
