@@ -21,7 +21,7 @@ namespace ServerTestExample
             UserInfo user = new UserInfo
             {
                 LoginID = "zhangsan", LoginPwd = "123456", UserName = "张三", CompanyName = "某公司",
-                Email = "zhangsan@example.com", Gender = true, IsDelete = true, UserRole = role,
+                Email = "zhangsan@example.com", Gender = true, UserRole = role,
                 BeginTime = new DateTime(2026, 1, 1), EndTime = new DateTime(2026, 12, 31)
             };
             user.UserID = UserInfoDAL.AddUserInfo(user);

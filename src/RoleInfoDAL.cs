@@ -146,6 +146,9 @@ namespace ServerTestDAL
             if (strWhere.Trim() != "")
             {
                 sql.Append(" where " + strWhere);
+            }
+            if (filedOrder.Trim() != "")
+            {
                 sql.Append(" order by " + filedOrder);
                 sql.Append(" " + xushu);
             }
@@ -214,7 +217,7 @@ namespace ServerTestDAL
 			{
 				new SqlParameter("RoleName",roleInfo.RoleName),
 				new SqlParameter("RoleDesc",roleInfo.RoleDesc),
-				new SqlParameter("IsDelete",true),
+				new SqlParameter("IsDelete",roleInfo.IsDelete),
 				new SqlParameter("DisCount",roleInfo.DisCount)
 			};
             return DBHelper.GetScalar(sql.ToString(), sqpr);

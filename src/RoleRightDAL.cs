@@ -148,9 +148,15 @@ namespace ServerTestDAL
             }
             strSQL.Append(" RoleRightId,NodeId,RoleId");
             strSQL.Append(" from RoleRight");
-            strSQL.Append(" where ");
-            strSQL.Append(where);
-            strSQL.Append(" order by " + filedOrder + " " + xushu + "");
+            if (where.Trim() != "")
+            {
+                strSQL.Append(" where ");
+                strSQL.Append(where);
+            }
+            if (filedOrder.Trim() != "")
+            {
+                strSQL.Append(" order by " + filedOrder + " " + xushu + "");
+            }
             return RoleRightDAL.GetRoleRightBySql(strSQL.ToString());
         }
 

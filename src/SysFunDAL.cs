@@ -119,9 +119,15 @@ namespace ServerTestDAL
 			}
 			strSql.Append(" NodeId,DisplayName,DisplayOrder,NodeURL,ParentNodeId");
 			strSql.Append(" from SysFun");
-			strSql.Append(" where ");
-			strSql.Append(where);
-			strSql.Append(" order by " + filedOrder + " " + xushu);
+			if (where.Trim() != "")
+			{
+				strSql.Append(" where ");
+				strSql.Append(where);
+			}
+			if (filedOrder.Trim() != "")
+			{
+				strSql.Append(" order by " + filedOrder + " " + xushu);
+			}
 			return GetSysFunBySql(strSql.ToString());
 		}
 		/// <summary>

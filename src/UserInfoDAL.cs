@@ -105,7 +105,7 @@ namespace ServerTestDAL
             //返回的是一个user对象，内部去完成userright对象的封装
             string sql = "select * from UserInfo where LoginId=@LoginID and IsDelete=@IsDelete";
             SqlParameter lgid = new SqlParameter("@LoginId", loginid);
-            SqlParameter isD = new SqlParameter("@IsDelete", true);
+            SqlParameter isD = new SqlParameter("@IsDelete", false);
 
             SqlParameter[] paramerters = new SqlParameter[] { lgid ,isD};
            //刚才完成数据集转对象的方法：GetUserInfoBySql（），已经完成
@@ -194,6 +194,9 @@ namespace ServerTestDAL
             if (where.Trim() != "")
             {
                 strSQL.Append(" where " + where);
+            }
+            if (filedOrder.Trim() != "")
+            {
                 strSQL.Append(" order by " + filedOrder);
                 strSQL.Append(" " + xushu);
             }

@@ -99,13 +99,13 @@ namespace ServerTestDAL.Tests
         }
 
         [Fact]
-        public void GetUserByLoginIdFindsOnlyRowsWhoseIsDeleteIsTrue()
+        public void GetUserByLoginIdSkipsDeletedUsers()
         {
             UserInfo user = Make.User(Make.Role("登录", 1), "登录", 1);
-            user.IsDelete = false;
+            user.IsDelete = true;
             Assert.True(UserInfoDAL.UpdateUserInfo(user));
             Assert.Null(UserInfoDAL.GetUserByLoginId(user.LoginID));
-            user.IsDelete = true;
+            user.IsDelete = false;
             Assert.True(UserInfoDAL.UpdateUserInfo(user));
             Assert.Equal(user.UserID, UserInfoDAL.GetUserByLoginId(user.LoginID).UserID);
         }
@@ -147,17 +147,28 @@ namespace ServerTestDAL.Tests
         }
 
         [Fact]
-        public void EmptyWhereWithAnOrderReturnsEveryRowInThatOrder()
+        public void EmptyWhereOrEmptyOrderLeavesThatClauseOut()
         {
             DeviceInfo device = Make.Device("全部", 1);
-            Make.UserDevice(Make.User(Make.Role("全部", 1), "全部", 1), device, "全部");
+            RoleInfo role = Make.Role("全部", 1);
+            UserInfo user = Make.User(role, "全部", 1);
+            SysFun node = Make.Node("全部", 0, 1);
+            RoleRight right = Make.Right(role, node);
+            Make.UserDevice(user, device, "全部");
             Make.Probe(device, "全部", 1);
 
             Assert.Equal(DeviceInfoDAL.GetDeviceInfoAll().Select(d => d.ID).OrderByDescending(id => id), DeviceInfoDAL.GetDeviceInfoByWhere(0, "", "ID", "desc").Select(d => d.ID));
             Assert.Equal(ProbeInfoDAL.GetProbeInfoAll().Select(p => p.ID).OrderByDescending(id => id), ProbeInfoDAL.GetProbeInfoByWhere(0, "", "ID", "desc").Select(p => p.ID));
             Assert.Equal(UserDeviceDAL.GetUserDeviceAll().Select(u => u.ID).OrderByDescending(id => id), UserDeviceDAL.GetUserDeviceByWhere(0, "", "ID", "desc").Select(u => u.ID));
-            Assert.Equal(RoleInfoDAL.GetRoleInfoAll().Count, RoleInfoDAL.GetRoleList(0, "", "RoleId", "desc").Count);
-            Assert.Equal(UserInfoDAL.GetUserAll().Count, UserInfoDAL.GetUserInfoBySqlWhere(0, "", "UserID", "desc").Count);
+            Assert.Equal(RoleInfoDAL.GetRoleInfoAll().Select(r => r.RoleId).OrderByDescending(id => id), RoleInfoDAL.GetRoleList(0, "", "RoleId", "desc").Select(r => r.RoleId));
+            Assert.Equal(UserInfoDAL.GetUserAll().Select(u => u.UserID).OrderByDescending(id => id), UserInfoDAL.GetUserInfoBySqlWhere(0, "", "UserID", "desc").Select(u => u.UserID));
+            Assert.Equal(SysFunDAL.GetSysFunAll().Select(n => n.NodeId).OrderByDescending(id => id), SysFunDAL.GetSysFunByWhere(0, "", "NodeId", "desc").Select(n => n.NodeId));
+            Assert.Equal(RoleRightDAL.GetRoleRightAll().Select(r => r.RoleRightId).OrderByDescending(id => id), RoleRightDAL.GetRoleRightByWhere(0, "", "RoleRightId", "desc").Select(r => r.RoleRightId));
+
+            Assert.Equivalent(role, Assert.Single(RoleInfoDAL.GetRoleList(0, "RoleId=" + role.RoleId, "", "")));
+            Assert.Equivalent(user, Assert.Single(UserInfoDAL.GetUserInfoBySqlWhere(0, "UserID=" + user.UserID, "", "")));
+            Assert.Equivalent(node, Assert.Single(SysFunDAL.GetSysFunByWhere(0, "NodeId=" + node.NodeId, "", "")));
+            Assert.Equivalent(right, Assert.Single(RoleRightDAL.GetRoleRightByWhere(0, "RoleRightId=" + right.RoleRightId, "", "")));
         }
     }
 }

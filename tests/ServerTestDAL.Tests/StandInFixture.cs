@@ -37,7 +37,7 @@ namespace ServerTestDAL.Tests
 
         public static RoleInfo Role(string desc, int disCount)
         {
-            RoleInfo role = new RoleInfo { RoleName = Tag(), RoleDesc = desc, DisCount = disCount, IsDelete = true };
+            RoleInfo role = new RoleInfo { RoleName = Tag(), RoleDesc = desc, DisCount = disCount, IsDelete = false };
             role.RoleId = RoleInfoDAL.AddRoleInfo(role);
             return role;
         }
@@ -79,7 +79,7 @@ namespace ServerTestDAL.Tests
             UserInfo user = new UserInfo
             {
                 LoginID = Tag(), LoginPwd = "pwd", UserName = "张三", CompanyName = company, Email = "a@example.com", Loginstate = 1, UserState = state,
-                Gender = true, IsDelete = true, UserRole = role, BeginTime = new DateTime(2026, 1, 2, 8, 30, 0), EndTime = new DateTime(2026, 12, 31, 18, 0, 0)
+                Gender = true, IsDelete = false, UserRole = role, BeginTime = new DateTime(2026, 1, 2, 8, 30, 0), EndTime = new DateTime(2026, 12, 31, 18, 0, 0)
             };
             user.UserID = UserInfoDAL.AddUserInfo(user);
             return user;
