@@ -101,8 +101,8 @@ namespace ServerTestDAL
         {
             //声明参数列表
             String sql = "select * from RoleRight where RoleRightId=@RoleRightId";
-            SqlParameter userID = new SqlParameter("RoleRightId", id);
-            IList<RoleRight> roleRights = RoleRightDAL.GetRoleRightBySql(sql, userID);
+            SqlParameter roleRightId = new SqlParameter("RoleRightId", id);
+            IList<RoleRight> roleRights = RoleRightDAL.GetRoleRightBySql(sql, roleRightId);
 
             if (roleRights.Count > 0)
             {
@@ -246,8 +246,8 @@ namespace ServerTestDAL
         {
             //声明一个参数
             String sql = "delete from RoleRight where RoleRightId=@RoleRightId";
-            SqlParameter userID = new SqlParameter("RoleRightId", id);
-            int result = DBHelper.ExecuteCommand(sql, userID);
+            SqlParameter roleRightId = new SqlParameter("RoleRightId", id);
+            int result = DBHelper.ExecuteCommand(sql, roleRightId);
             if (result > 0)
             {
                 return true;
